@@ -1,0 +1,5 @@
+namespace Obsalin {
+    public class AutotraderCoNzUser {
+        public AutotraderCoNzUserData Data { get; set; }
+    }
+}

@@ -1,0 +1,119 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+
+namespace Obsalin
+{
+    public partial class FrmAutotraderCoNz : FrmWithCallBack
+    {
+		private async void SyncData(bool CallFromRefresh){
+			int attempts = 0;
+			try
+			{
+                attempts = 1;
+                await SetDataList(false);
+                attempts = 2;
+                int totalWaitMs = 10000;
+                int elapsedMs=0;
+                while(Browser==null&&elapsedMs<totalWaitMs/100){
+                    await Task.Delay(100);
+                    elapsedMs++;
+            	}
+                attempts = 3;
+                await Browser.InitBrowser();
+			}
+			catch(Exception ex){
+				AddLog($"{attempts} : {ex.Message}","", true);
+			}
+		}
+
+		async void BtnProses_Click(object sender, EventArgs e)
+		{
+			int pageIndex = 0;
+
+			try
+			{
+                pageIndex = 1;
+
+			    if (string.IsNullOrEmpty(SaveToList.Text))
+			    {
+				    ShowWarningDialog(Sunny.UI.BaseConfig<UiTextConfig>.Current.SelectListBeforeStart, false);
+				    return;
+			    }
+			    pageIndex = 2;
+
+			    BtnProses.Enabled = false;
+			    pageIndex = 3;
+
+			    Session.Category = Category.Text;
+                    Session.TargetLimit = Convert.ToInt32(LimitResults.Text);
+                Session.IsDebug = IsDebug.Checked;
+
+                Session.IsLoadImage = IsLoadImages.Checked;
+                pageIndex = 4;
+                Session.LastProcess = "StartProcess";
+                AddLog(Sunny.UI.BaseConfig<UiTextConfig>.Current.Starting,"FrmAutotraderCoNz", true);
+
+                ((dynamic)FrmMenu).skeprogram(Account, "lblAccountCollapse");
+
+                Log.ClearData(); ;
+                Result.ClearData(); ;
+                Session.Targets.Clear();
+                if (LimitResults.Text=="all") LimitResults.Text = "5,000,000";
+                Session.SearchKeyword="";
+                Session.Category = Category.Text;
+                Session.TargetLimit = Convert.ToInt32(LimitResults.Text);
+
+                Session.ListIds =SaveToList.Nodes
+                    .Descendants()
+                    .Where(n => n.Checked)
+                    .Select(n => n.Name)
+                    .ToList();
+                Session.ListIdsStr =SaveToList.Nodes
+                    .Descendants()
+                    .Where(n => n.Checked)
+                    .Select(n => n.Text)
+                    .ToList();
+
+	            Session.IsDebug = IsDebug.Checked;
+
+                Category.Enabled = false;
+                LimitResults.Enabled = false;
+                SaveToList.Enabled = false;
+                BtnAddList.Enabled = false;
+                BtnRefreshList.Enabled = false;
+                BtnOtherOptions.Enabled = false;
+                BtnActions.Enabled = false;
+                Progres.Visible = false;
+                BtnExportToExcel.Visible = Result.Datas.Count > 0;
+
+
+
+		        Session.Page =1;
+                Session.ScrollKe=1;
+                Session.IsProcessing = true;
+                Session.IsStopScroll = false;
+                BtnProses.Text = Sunny.UI
+    .BaseConfig<UiTextConfig>.Current.Stop;
+                Session.JmlInsert = 0;
+                Session.JmlUpdate = 0;
+                Session.JmlIgnored =0;
+                pageIndex = 5;
+                timerSaveSetting.Enabled = true;
+                timerSaveToDb.Enabled = true;
+                Session.LastUpdate = DateTime.Now;
+                SaveSession(false);
+                pageIndex = 6;
+
+               await Browser.InitDriver("");
+            }
+            catch (Exception ex)
+			{
+				AddLog($"{pageIndex} - {ex.Message}",$"FrmAutotraderCoNz", true);
+			}
+
+		}
+
+    }
+}
