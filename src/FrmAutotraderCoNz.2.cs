@@ -2,7 +2,6 @@ using AngleSharp;
 using AngleSharp.Dom;
 using Mapster;
 using Microsoft.Web.WebView2.Core;
-using Microsoft.Web.WebView2.DevToolsProtocolExtension;
 using Newtonsoft.Json;
 using Obsalin;
 using Serenity.Services;
@@ -12,7 +11,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
 using Z.ExtensionMethods;
-using static Obsalin.SysEnums;
 
 namespace Obsalin
 {

@@ -26,7 +26,7 @@ namespace Obsalin
             {
                 this.IsLastSessionNotCompleted = false;
                 var r = this.ShowAskDialog(""
-                    , Current.SessionNotCompleted.Replace("", this.ToolName)
+                    , Current.SessionNotCompleted.Replace("{toolName}", this.ToolName)
                     , UIStyle.Orange, true);
                 if (r)
                 {

@@ -10,7 +10,7 @@ namespace Obsalin
 {
 	public partial class FrmAutotraderCoNz : FrmWithCallBack
 	{
-		public async Task<List<HtmlElement>> ExtractLeadsAsync()
+		public async Task<List<HtmlElement>> GetList()
 		{
 			List<HtmlElement> items = new List<HtmlElement>();
 			int step = 0;

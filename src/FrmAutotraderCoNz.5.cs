@@ -3,7 +3,6 @@ using AngleSharp.Dom;
 using AngleSharp.Html.Parser;
 using Mapster;
 using Microsoft.Web.WebView2.Core;
-using Microsoft.Web.WebView2.Core.DevToolsProtocolExtension;
 using Microsoft.Web.WebView2.WinForms;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -62,7 +61,7 @@ namespace Obsalin
             }
         }
 
-        async void InitDataAutotraderCoNz()
+        async Task LoadSearchData_Autotrader_Co_Nz()
         {
             int Step = 0;
             try

@@ -1,5 +1,4 @@
 using Obsalin.Autotrader_Co_NZ.Entities;
-using Obsalin.Autotrader_Co_NZ.Forms;
 using Sunny.UI;
 using System;
 using System.Linq;
@@ -7,10 +6,8 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using WebView2.DevTools.Dom;
-using Microsoft.Web.WebView2.Core.DevToolsProtocolExtension.DOM;
+using HtmlElement = WebView2.DevTools.Dom.HtmlElement;
 using System.Threading.Tasks;
-using static Obsalin.Shared.WinApi.User32;
-using WebView2.DevTools.Dom.Input;
 using Obsalin.Autotrader_Co_NZ.Entities.NRows;
 using Z.ExtensionMethods;
 

@@ -47,7 +47,6 @@ namespace Obsalin
 			    pageIndex = 3;
 
 			    Session.Category = Category.Text;
-                    Session.TargetLimit = Convert.ToInt32(LimitResults.Text);
                 Session.IsDebug = IsDebug.Checked;
 
                 Session.IsLoadImage = IsLoadImages.Checked;
@@ -63,7 +62,7 @@ namespace Obsalin
                 if (LimitResults.Text=="all") LimitResults.Text = "5,000,000";
                 Session.SearchKeyword="";
                 Session.Category = Category.Text;
-                Session.TargetLimit = Convert.ToInt32(LimitResults.Text);
+                Session.TargetLimit = Convert.ToInt32(LimitResults.Text.Replace(",", ""));
 
                 Session.ListIds =SaveToList.Nodes
                     .Descendants()

@@ -2,9 +2,13 @@ using Microsoft.Web.WebView2.Core;
 using Microsoft.Web.WebView2.WinForms;
 using Sunny.UI;
 using System;
+using Newtonsoft.Json;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Diagnostics;
+using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using WebView2.DevTools.Dom;
@@ -69,36 +73,50 @@ namespace Obsalin
             Log?.Translate();
             Result?.Translate();
         }
-        [AsyncStateMachine(typeof(IdleStateMachine))]
-        [DebuggerStepThrough]
-        public void ScrollAndNextPage()
+        public async void GetDetail()
         {
-            var machine = new IdleStateMachine();
-            machine.builder = AsyncVoidMethodBuilder.Create();
-            machine.owner = this;
-            machine.state = -1;
-            machine.builder.Start(ref machine);
-        }
-        [AsyncStateMachine(typeof(CollectElementsStateMachine))]
-        [DebuggerStepThrough]
-        public Task<List<WebView2.DevTools.Dom.HtmlElement>> GetList()
-        {
-            var machine = new CollectElementsStateMachine();
-            machine.builder = AsyncTaskMethodBuilder<List<WebView2.DevTools.Dom.HtmlElement>>.Create();
-            machine.owner = this;
-            machine.state = -1;
-            machine.builder.Start(ref machine);
-            return machine.builder.Task;
-        }
-        [AsyncStateMachine(typeof(EmptyStateMachine))]
-        [DebuggerStepThrough]
-        public void GetDetail()
-        {
-            var machine = new EmptyStateMachine();
-            machine.Builder = AsyncVoidMethodBuilder.Create();
-            machine.Owner = this;
-            machine.State = -1;
-            machine.Builder.Start(ref machine);
+            int step = 0;
+            try
+            {
+                var targets = Session.Targets.Where(t => !t.IsDone).ToList();
+                Progres.Maximum = Session.Targets.Count;
+                Progres.Value = Session.Targets.Count - targets.Count;
+                Progres.Visible = true;
+                foreach (var target in targets)
+                {
+                    step = 1;
+                    int deLay = new RandomGenerator().RandomNumber(Session.Cfg.IntervalDetailMin, Session.Cfg.IntervalDetailMax);
+                    ShowWaiting(deLay);
+                    await Task.Delay(deLay * 1000);
+                    if (!Session.IsProcessing) return;
+
+                    step = 2;
+                    var user = JsonConvert.DeserializeObject<AutotraderCoNzUser>(await Http.GetStringAsync($"{ConfigurationManager.AppSettings["SiteUrl"]}api/listings/{target.ExtId}/seller")).Data;
+                    string phone = Regex.Replace(user.phone ?? "", @"\D", "");
+                    if (phone.StartsWith("64")) phone = phone.Substring(2);
+                    phone = phone.TrimStart('0');
+                    target.IsDone = true;
+
+                    step = 3;
+                    if (phone == "" && Session.Cfg.IsSaveOnlyHasPhone)
+                    {
+                        Session.JmlIgnored += 1;
+                    }
+                    else
+                    {
+                        Result.Datas.Add(new Lead { ExtId = target.ExtId, Name = user.name, Title = target.Title, Phone = phone == "" ? "" : Session.Cfg.PhoneFormat.Replace("{countryCode}", "64").Replace("{phoneNoCode}", phone) });
+                        Result.AdaPerubahan = true;
+                        FrmMenu.EditStatus(Account, Result.Datas.Count.ToString());
+                    }
+                    AdvanceProgress();
+                }
+                StopScrape();
+            }
+            catch (Exception ex)
+            {
+                AddLog($"GetDetail({step}): {ex.Message}", "error", true);
+                StopScrape();
+            }
         }
         #endregion
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Sunny.UI;
 
-namespace Obsalin
+namespace Obsalin.Indonetwork_Co_Id
 {
 	public partial class FrmIndonetworkCoIdSetting : UIEditForm
   {

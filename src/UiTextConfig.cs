@@ -1,0 +1,58 @@
+using Sunny.UI;
+
+public class UiTextConfig : BaseConfig<UiTextConfig>
+{
+    public string Actions { get; set; } = "Actions";
+    public string Category { get; set; } = "Category";
+    public string ClearCache { get; set; } = "Clear cache";
+    public string Continue { get; set; } = "Continue";
+    public string Data { get; set; } = "data";
+    public string ExportToExcel { get; set; } = "Export to Excel";
+    public string FilterBlockedUrls { get; set; } = "Blocked URLs";
+    public string Filters { get; set; } = "Filters";
+    public string Finished { get; set; } = "Finished.";
+    public string GetDetail { get; set; } = "Get detail";
+    public string GoToPage { get; set; } = "Go to page";
+    public string Ignored { get; set; } = "Ignored";
+    public string Inserted { get; set; } = "Inserted";
+    public string Interval { get; set; } = "Interval";
+    public string IsDebug { get; set; } = "Debug";
+    public string IsLoadImages { get; set; } = "Load images";
+    public string IsSaveOnlyHasPhone { get; set; } = "Save only leads with a phone";
+    public string LimitResults { get; set; } = "Limit results";
+    public string LinkNextPageNotFound { get; set; } = "Link to the next page not found";
+    public string ListName { get; set; } = "Name of the new list";
+    public string Login { get; set; } = "Login";
+    public string Logs { get; set; } = "Logs";
+    public string Message { get; set; } = "Message";
+    public string Name { get; set; } = "Name";
+    public string NextPage { get; set; } = "Next page";
+    public string NoResultStop { get; set; } = "No results, stopped";
+    public string Options { get; set; } = "Options";
+    public string OtherOptions { get; set; } = "Other options";
+    public string Password { get; set; } = "Password";
+    public string Phone { get; set; } = "Phone";
+    public string PhoneInitial { get; set; } = "phone initial";
+    public string Process { get; set; } = "Process";
+    public string ReachedLimitList { get; set; } = "Reached the end of the list";
+    public string ReachedLimitScroll { get; set; } = "Reached the scroll limit";
+    public string ReachedLimitTarget { get; set; } = "Reached the target limit";
+    public string ReadyToStart { get; set; } = "Ready to start";
+    public string ResetDefault { get; set; } = "Reset default";
+    public string Results { get; set; } = "Results";
+    public string SaveLogin { get; set; } = "Keep login";
+    public string SaveToList { get; set; } = "Save to list";
+    public string Seconds { get; set; } = "seconds";
+    public string SelectListBeforeStart { get; set; } = "Select a list before you start";
+    public string SessionNotCompleted { get; set; } = "The last session of {toolName} was not completed. Continue it?";
+    public string Start { get; set; } = "Start";
+    public string Starting { get; set; } = "Starting...";
+    public string Stop { get; set; } = "Stop";
+    public string Successfully { get; set; } = "Successfully";
+    public string Test { get; set; } = "Test";
+    public string Time { get; set; } = "Time";
+    public string Title { get; set; } = "Title";
+    public string Updated { get; set; } = "Updated";
+    public string Username { get; set; } = "Username";
+    public string Waiting { get; set; } = "Waiting";
+}
