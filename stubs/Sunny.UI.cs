@@ -79,6 +79,7 @@ namespace Sunny.UI
             buttons.Controls.AddRange(new Control[] { ok, cancel });
             Controls.Add(buttons);
             ok.Click += (s, e) => { if (CheckData()) { IsOK = true; DialogResult = DialogResult.OK; } };
+            AcceptButton = ok;
             CancelButton = cancel;
         }
 
