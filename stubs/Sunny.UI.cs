@@ -48,7 +48,7 @@ namespace Sunny.UI
                 var cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Dock = DockStyle.Right };
                 var buttons = new Panel { Dock = DockStyle.Bottom, Height = 32 };
                 buttons.Controls.AddRange(new Control[] { ok, cancel });
-                dialog.Controls.AddRange(new Control[] { new Label { Text = message, Dock = DockStyle.Fill }, text, buttons });
+                dialog.Controls.AddRange(new Control[] { new Label { Text = (title + "\n\n" + message).Trim(), Dock = DockStyle.Fill }, text, buttons });
                 dialog.AcceptButton = ok;
                 return dialog.ShowDialog(this) == DialogResult.OK ? text.Text : null;
             }
@@ -56,11 +56,11 @@ namespace Sunny.UI
 
         public bool ShowAskDialog(string title, string message, UIStyle style = UIStyle.Blue, bool showMask = false) => Ask(title, message, null) != null;
 
-        public void ShowWarningDialog(string message, bool showMask = false) => Ask(Text, message, null);
+        public void ShowWarningDialog(string message, bool showMask = false) => Ask("", message, null);
 
         public bool ShowInputStringDialog(ref string value, bool checkEmpty, string description)
         {
-            string reply = Ask(Text, description, value);
+            string reply = Ask("", description, value);
             if (reply == null || checkEmpty && reply == "") return false;
             value = reply;
             return true;

@@ -36,6 +36,9 @@ def listing_page(page):
 
 
 class Site(BaseHTTPRequestHandler):
+    def log_message(self, *args):
+        pass
+
     def send(self, status, body, kind="application/json", cookie=None):
         data = body.encode()
         self.send_response(status)

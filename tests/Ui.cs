@@ -25,8 +25,7 @@ namespace Obsalin.Tests
         {
             string dir = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(dir, "stubs", "site.py"))) dir = Path.GetDirectoryName(dir);
-            var site = Process.Start(new ProcessStartInfo("python3", $"\"{Path.Combine(dir, "stubs", "site.py")}\" {new Uri(Site).Port}") { UseShellExecute = false, RedirectStandardError = true });
-            AppDomain.CurrentDomain.ProcessExit += (s, e) => site.Kill();
+            Process.Start(new ProcessStartInfo("python3", $"\"{Path.Combine(dir, "stubs", "site.py")}\" {new Uri(Site).Port}") { UseShellExecute = false });
             var ready = new ManualResetEventSlim();
             Control control = null;
             var thread = new Thread(() =>
