@@ -177,13 +177,13 @@ namespace Obsalin.Tests
         {
             var db = new Database();
             db.ExecuteSql("insert into pluginsetting (code, enable, user_id, resource_url) values ('NZ', 1, 1, @p0), ('NZ_dup', 0, 3, @p0), ('AU', 1, 4, @p0)", Site);
-            db.ExecuteSql("insert into searchsetting (id, user_id, site, enable, url, others) values (1, 1, 20005, 1, @p0, ''), (2, 1, 20005, 1, @p1, ''), (3, 1, 20005, 1, @p0, 'type_third=defaultCar'), (4, 1, 20005, 0, @p0, ''), (5, 4, 20005, 1, @p0, '')", Site + "1?page=2", Site + "api/users/99");
+            db.ExecuteSql("insert into searchsetting (id, user_id, site, enable, url, others) values (1, 1, 20005, 1, @p0, ''), (2, 1, 20005, 1, @p1, ''), (3, 1, 20005, 1, @p0, 'type_third=defaultCar'), (4, 1, 20005, 0, @p0, ''), (5, 4, 20005, 1, @p0, ''), (6, 1, 20005, 1, @p2, '')", Site + "1?page=2", Site + "api/users/99", Site + "1");
             var tool = Open(s => { s.Cfg.Username = "dealer"; s.Cfg.Password = "secret".EncryptRSA(Module1.SERT("", 505321345)); });
             Run(() => Get<UISwitch>(tool, "ToggleSaveData1").Active = true);
             Run(() => Get<ToolStripMenuItem>(tool, "MnTest").PerformClick());
-            Until(() => Count("select count(*) n from searchsetting where grab_time is not null") == 2);
+            Until(() => Count("select count(*) n from searchsetting where grab_time is not null") == 3);
             var grabs = db.Query<Searchsetting>("select * from searchsetting where grab_time is not null order by id");
-            Assert.Equal(new[] { (1, "8", ""), (2, "", "True") }, grabs.Select(g => (g.id, g.grab_total, g.id == 2 ? $"{g.grab_msg != ""}" : g.grab_msg)));
+            Assert.Equal(new[] { (1, "8", ""), (2, "", "True"), (6, "12", "") }, grabs.Select(g => (g.id, g.grab_total, g.id == 2 ? $"{g.grab_msg != ""}" : g.grab_msg)));
             Assert.Contains($"Login {Site}: 200", Logs(tool));
             Assert.Contains("1: Harbour City Motors 09 555 0101", Logs(tool));
             Assert.DoesNotContain(Logs(tool), l => l.StartsWith("4:") || l.StartsWith("3:"));
