@@ -53,7 +53,6 @@ namespace Obsalin
 
         private void StopScrape()
         {
-            Session.IsProcessing = false;
             HideWaitingIndicator();
             SaveToDb();
             AddLog($"{UiTextConfig.Current.Finished} {UiTextConfig.Current.Inserted}: {Session.JmlInsert}, {UiTextConfig.Current.Updated}: {Session.JmlUpdate}, {UiTextConfig.Current.Ignored}: {Session.JmlIgnored}", "stats");
