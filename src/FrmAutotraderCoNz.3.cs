@@ -82,7 +82,7 @@ namespace Obsalin
                 string afterChangeFilterURl = Session.Cfg.FilterUrls;
                 if (beforeChangeFilterURl != afterChangeFilterURl)
                 {
-                    this.Driver?.DisposeAsync();
+                    if (this.Driver != null) await this.Driver.DisposeAsync();
                     this.Browser?.DisposeBrowser();
                     this.SetupBrowser();
                     await this.Browser.InitBrowser();

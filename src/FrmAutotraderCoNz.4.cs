@@ -59,7 +59,7 @@ namespace Obsalin
 							iCounter = iCounter + 1;
 							step = 7;
 
-							var divTags = lstDoc.GetElementsByTagName("property-row");
+							var divTags = lstDoc.GetElementsByClassName("property-row");
 							if(divTags.Length > 0)
 							{
 								step = 8;

@@ -47,7 +47,7 @@ namespace Obsalin
         {
             try
             {
-                this.Invoke(new Action(async () =>
+                await (Task)this.Invoke(new Func<Task>(async () =>
                 {
                     await Task.Run(async () =>
                     {

@@ -142,6 +142,11 @@ namespace Obsalin
                             AddLog(BaseConfig<UiTextConfig>.Current.LinkNextPageNotFound, global::Module1.SERT("∼∛∓√", 1990271605), true);
                         }
                     }
+                    if (nextPage == null)
+                    {
+                        Session.IsStopScroll = true;
+                        GetDetail();
+                    }
                     nextPage = null;
                 }
                 else

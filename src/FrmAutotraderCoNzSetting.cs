@@ -129,7 +129,7 @@ namespace Obsalin
             this.LblOptions.Text = ct.Options;
             this.IsSaveOnlyHasPhone.Text = ct.IsSaveOnlyHasPhone;
             this.LblInterval.Text = ct.Interval;
-            this.LblIntervalList.Text = ct.GetDetail;
+            this.LblIntervalList.Text = ct.List;
             this.LblIntervalNextPage.Text = ct.NextPage;
             this.LblIntervalDetail.Text = ct.GetDetail;
             this.LblSecond1.Text = ct.Seconds;

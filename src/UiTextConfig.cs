@@ -21,6 +21,7 @@ public class UiTextConfig : BaseConfig<UiTextConfig>
     public string IsSaveOnlyHasPhone { get; set; } = "Save only leads with a phone";
     public string LimitResults { get; set; } = "Limit results";
     public string LinkNextPageNotFound { get; set; } = "Link to the next page not found";
+    public string List { get; set; } = "List";
     public string ListName { get; set; } = "Name of the new list";
     public string Login { get; set; } = "Login";
     public string Logs { get; set; } = "Logs";

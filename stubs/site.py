@@ -1,6 +1,8 @@
 #!/usr/bin/env python3
 """Stand-in for the listing site: listing pages of any category path (?page=N), each listing's seller data
 (/api/listings/N/seller) and each user's data (/api/users/N) as {"data": {...}}, and the sign-in (POST /login).
+The root category has 20 listings and marks its next-page link "last-page" on the last page; category 1 has 24 listings,
+the others 20, and their last page leaves the link out.
 Usage: python3 stubs/site.py [port]"""
 import json, re, sys
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
@@ -22,17 +24,18 @@ def seller(number):
             "images": [{"url": f"/img/{id}.jpg"}], "showroom_address": {"city": city}}
 
 
-LISTINGS = [(2001 + i, f"{2010 + i % 12} {CARS[i % len(CARS)]}", 1 + i % len(SELLERS)) for i in range(20)]
+LISTINGS = [(2001 + i, f"{2010 + i % 12} {CARS[i % len(CARS)]}", 1 + i % len(SELLERS)) for i in range(24)]
 
 
-def listing_page(page):
-    rows = LISTINGS[(page - 1) * PAGE_SIZE:page * PAGE_SIZE]
-    last = page * PAGE_SIZE >= len(LISTINGS)
-    cells = "".join(f'<property-row class="property-row standard-row {no}"><td class="advertisement-cell">{title}</td>'
-                    f'<td>${8000 + no % 97 * 150}</td></property-row>' for no, title, _ in rows)
+def listing_page(category, page):
+    listings = LISTINGS if category == "1" else LISTINGS[:20]
+    rows = listings[(page - 1) * PAGE_SIZE:page * PAGE_SIZE]
+    last = page * PAGE_SIZE >= len(listings)
+    cells = "".join(f'<div class="property-row standard-row {no}"><td class="advertisement-cell">{title}</td>'
+                    f'<td>${8000 + no % 97 * 150}</td></div>' for no, title, _ in rows)
+    link = "" if last and category else f'<a class="next-page{" last-page" if last else ""}" href="?page={page if last else page + 1}">Next</a>'
     return (f'<html><body><h1 class="listing-title">Cars for sale - page {page}</h1>'
-            f'<table class="grid"><tbody>{cells}</tbody></table>'
-            f'<a class="next-page{" last-page" if last else ""}" href="?page={page if last else page + 1}">Next</a>')
+            f'<table class="grid"><tbody>{cells}</tbody></table>{link}')
 
 
 class Site(BaseHTTPRequestHandler):
@@ -60,7 +63,7 @@ class Site(BaseHTTPRequestHandler):
             return self.send(200 if found else 404, json.dumps({"data": seller(number)} if found else {"error": "not found"}))
         returning = "visitor=" in self.headers.get("Cookie", "")
         page = int(parse_qs(url.query).get("page", ["1"])[0])
-        html = listing_page(page) + f'<p id="visitor">{"returning" if returning else "new"}</p></body></html>'
+        html = listing_page(url.path.strip("/"), page) + f'<p id="visitor">{"returning" if returning else "new"}</p></body></html>'
         self.send(200, html, "text/html", None if returning else "visitor=1; Path=/")
 
     def do_POST(self):

@@ -56,6 +56,14 @@ namespace Obsalin.Tests
             }
             Assert.Equal(40, Count("select count(*) n from lead"));
             Assert.Equal(2, Count("select count(*) n from lead where ext_id = 2001 and name = 'Harbour City Motors' and phone = '+6495550101'"));
+
+            foreach (var (category, listings) in new[] { (1, 24), (2, 20) })
+            {
+                Run(() => Get<ComboBox>(tool, "Category").SelectedIndex = category);
+                Start(tool, "all", 2);
+                Stopped(tool);
+                Assert.Equal(listings, Results(tool).Count);
+            }
         }
 
         [Fact]
@@ -177,7 +185,7 @@ namespace Obsalin.Tests
         {
             var db = new Database();
             db.ExecuteSql("insert into pluginsetting (code, enable, user_id, resource_url) values ('NZ', 1, 1, @p0), ('NZ_dup', 0, 3, @p0), ('AU', 1, 4, @p0)", Site);
-            db.ExecuteSql("insert into searchsetting (id, user_id, site, enable, url, others) values (1, 1, 20005, 1, @p0, ''), (2, 1, 20005, 1, @p1, ''), (3, 1, 20005, 1, @p0, 'type_third=defaultCar'), (4, 1, 20005, 0, @p0, ''), (5, 4, 20005, 1, @p0, ''), (6, 1, 20005, 1, @p2, '')", Site + "1?page=2", Site + "api/users/99", Site + "1");
+            db.ExecuteSql("insert into searchsetting (id, user_id, site, enable, url, others) values (1, 1, 20005, 1, @p0, ''), (2, 1, 20005, 1, @p1, ''), (3, 1, 20005, 1, @p0, 'type_third=defaultCar'), (4, 1, 20005, 0, @p0, ''), (5, 4, 20005, 1, @p0, ''), (6, 1, 20005, 1, @p2, '')", Site + "?page=2", Site + "api/users/99", Site + "1");
             var tool = Open(s => { s.Cfg.Username = "dealer"; s.Cfg.Password = "secret".EncryptRSA(Module1.SERT("", 505321345)); });
             Run(() => Get<UISwitch>(tool, "ToggleSaveData1").Active = true);
             Run(() => Get<ToolStripMenuItem>(tool, "MnTest").PerformClick());
