@@ -83,6 +83,6 @@ namespace Obsalin.Autotrader_Co_NZ.Entities.NRows
     {
         public const string SELECT_LISTING_TITLE = "//*[contains(@class, 'listing-title')]";
         public const string XPATH_ACTIONS_NEXT_PAGE = "//a[contains(@class, 'next-page')]";
-        public const string TITLE_EDITORIAL_REVIEW = "last-page";
+        public const string CLASS_LAST_PAGE = "last-page";
     }
 }

@@ -27,7 +27,7 @@ namespace Obsalin
 {
     public partial class FrmAutotraderCoNz : FrmWithCallBack
     {
-        private async void BtnSearch_Click(object? sender, EventArgs e)
+        private async void MnClearCache_Click(object? sender, EventArgs e)
         {
             bool result = this.ShowAskDialog("已将所有搜索人显示页面设置为30条0页!\r\n Automatically clear cache?", "Tip");
             if (result)
@@ -35,12 +35,10 @@ namespace Obsalin
                 string url = await WebView2Helper.ClearCache(this.Browser.WebView);
                 if (!string.IsNullOrEmpty(url))
                 {
-                    string url2 = url;
-
                     UIMessageTip.ShowOk(Sunny.UI.BaseConfig<UiTextConfig>.Current.Successfully);
-                    await Browser.NavigateToAsync(url2);
+                    await Browser.NavigateToAsync(url);
                 }
-            };
+            }
         }
 
         private async void ToolStripMenuItemTestLoadTimer_Click(object? sender, EventArgs e)
@@ -103,7 +101,7 @@ namespace Obsalin
 
 
                                 List<Searchsetting> cars;
-                                cars = await service1.List<Searchsetting>(new ListRequest()
+                                cars = await service.List<Searchsetting>(new ListRequest()
                                 {
                                     EqualityFilter = new Dictionary<string, object>() {
                                     { "user_id", ps.user_id},
@@ -137,7 +135,7 @@ namespace Obsalin
                     }
                     catch (Exception ex)
                     {
-                        this.AddLog("InitDataAutotraderCoNz报错::" + ex.Message, "error", true);
+                        this.AddLog("LoadSearchData_Autotrader_Co_Nz报错::" + ex.Message, "error", true);
                     }
 
                 }));

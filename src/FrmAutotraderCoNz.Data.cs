@@ -17,7 +17,6 @@ namespace Obsalin
     {
         private static readonly HttpClient Http = new HttpClient();
         private readonly CrudService service = new CrudService();
-        private readonly CrudService service1 = new CrudService();
         private int WaitingLeft;
 
         private class WaitingState

@@ -52,45 +52,38 @@ namespace Obsalin
 						if(Session.Targets.Count < Session.TargetLimit)
 						{
 							step = 6;
-							string outr = "";
-							string strL = LstStr[iCounter];
-							AngleSharp.Html.Dom.IHtmlDocument lstDoc = Parser.ParseDocument(strL);
+							string title = "";
+							string rowHtml = LstStr[iCounter];
+							AngleSharp.Html.Dom.IHtmlDocument rowDoc = Parser.ParseDocument(rowHtml);
 
 							iCounter = iCounter + 1;
 							step = 7;
 
-							var divTags = lstDoc.GetElementsByClassName("property-row");
+							var divTags = rowDoc.GetElementsByClassName("property-row");
 							if(divTags.Length > 0)
 							{
 								step = 8;
-								var sData = divTags[0].GetAttribute("class");
+								var rowClass = divTags[0].GetAttribute("class");
 								step = 9;
 
-								var dd = await row.QuerySelectorAsync("td.advertisement-cell");
-								if(dd != null)
+								var cell = await row.QuerySelectorAsync("td.advertisement-cell");
+								if(cell != null)
 								{
-									outr = await WebView2Helper.GetText(dd, "");
+									title = await WebView2Helper.GetText(cell, "");
 								}
 
 								step = 10;
-								if(string.IsNullOrEmpty(outr) == false)
+								if(string.IsNullOrEmpty(title) == false)
 								{ 
-									{ 
-										int extId = Extensions.ExtractNumber(sData);
-										
-										if(Session.Targets.Where(w => w.ExtId == extId).Count() == 0)
-										{
-											Session.Targets.Add(new LeadTarget(extId, outr, sData, ToolCode, Session.SearchKeyword));
-										}
+									int extId = Extensions.ExtractNumber(rowClass);
+									
+									if(Session.Targets.Where(w => w.ExtId == extId).Count() == 0)
+									{
+										Session.Targets.Add(new LeadTarget(extId, title, rowClass, ToolCode, Session.SearchKeyword));
 									}
 								}
 								
-								dd = null;
 							}
-							strL = null;
-							outr = null;
-							lstDoc = null;
-							divTags = null;
 						}
 						else
 						{
@@ -101,14 +94,13 @@ namespace Obsalin
 
 					Session.LastUpdate = DateTime.Now;
 				}
-				rows = null;
 				
 
 			}
 
 			catch (Exception ex)
 			{
-				AddLog($"-->> ExtractLeadsAsync({step}) phase: {ex.Message}", "", true);
+				AddLog($"-->> GetList({step}) phase: {ex.Message}", "", true);
 			}
 
 

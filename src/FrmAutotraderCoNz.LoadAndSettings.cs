@@ -11,10 +11,6 @@ namespace Obsalin
 {
     public partial class FrmAutotraderCoNz : FrmWithCallBack
     {
-        /* <summary>
-     Modifikasi untuk App dimulai dari sini!
- </summary> */
-
         private async void FrmAutotraderCoNz_Load(object sender, EventArgs e)
         {
             BtnProses.Enabled = true;
@@ -70,7 +66,7 @@ namespace Obsalin
         #region User Setting
         private async void MenuClicked(object sender, EventArgs e)
         {
-            string beforeChangeFilterURl = Session.Cfg.FilterUrls;
+            string beforeChangeFilterUrl = Session.Cfg.FilterUrls;
             FrmAutotraderCoNzSetting frm = new FrmAutotraderCoNzSetting(this.Session);
             frm.Render();
             frm.ShowDialog();
@@ -79,8 +75,8 @@ namespace Obsalin
 
                 this.SaveSession(true);
 
-                string afterChangeFilterURl = Session.Cfg.FilterUrls;
-                if (beforeChangeFilterURl != afterChangeFilterURl)
+                string afterChangeFilterUrl = Session.Cfg.FilterUrls;
+                if (beforeChangeFilterUrl != afterChangeFilterUrl)
                 {
                     if (this.Driver != null) await this.Driver.DisposeAsync();
                     this.Browser?.DisposeBrowser();

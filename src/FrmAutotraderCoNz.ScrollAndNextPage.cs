@@ -21,7 +21,7 @@ namespace Obsalin
         {
             int step = 0;
             int deLay = 0;
-            System.Collections.Generic.List<HtmlElement> items = null;
+            List<HtmlElement> items = null;
             HtmlElement nextPage = null;
             try
             {
@@ -104,8 +104,8 @@ namespace Obsalin
                     if (nextPage != null)
                     {
                         step = 19;
-                        var titleText = await nextPage.GetClassNameAsync();
-                        if (titleText.Contains(NRowsConstants.TITLE_EDITORIAL_REVIEW))
+                        var nextPageClass = await nextPage.GetClassNameAsync();
+                        if (nextPageClass.Contains(NRowsConstants.CLASS_LAST_PAGE))
                         {
                             Session.IsStopScroll = true;
                             GetDetail();
@@ -147,7 +147,6 @@ namespace Obsalin
                         Session.IsStopScroll = true;
                         GetDetail();
                     }
-                    nextPage = null;
                 }
                 else
                 {
@@ -158,7 +157,6 @@ namespace Obsalin
 
                 step = 25;
                 if (!Session.IsStopScroll) ScrollAndNextPage();
-                items = null;
             }
             catch (Exception ex)
             {

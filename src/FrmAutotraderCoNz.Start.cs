@@ -8,56 +8,56 @@ namespace Obsalin
     public partial class FrmAutotraderCoNz : FrmWithCallBack
     {
 		private async void SyncData(bool CallFromRefresh){
-			int attempts = 0;
+			int step = 0;
 			try
 			{
-                attempts = 1;
+                step = 1;
                 await SetDataList(false);
-                attempts = 2;
+                step = 2;
                 int totalWaitMs = 10000;
-                int elapsedMs=0;
-                while(Browser==null&&elapsedMs<totalWaitMs/100){
+                int tries=0;
+                while(Browser==null&&tries<totalWaitMs/100){
                     await Task.Delay(100);
-                    elapsedMs++;
+                    tries++;
             	}
-                attempts = 3;
+                step = 3;
                 await Browser.InitBrowser();
 			}
 			catch(Exception ex){
-				AddLog($"{attempts} : {ex.Message}","", true);
+				AddLog($"{step} : {ex.Message}","", true);
 			}
 		}
 
 		async void BtnProses_Click(object sender, EventArgs e)
 		{
-			int pageIndex = 0;
+			int step = 0;
 
 			try
 			{
-                pageIndex = 1;
+                step = 1;
 
 			    if (string.IsNullOrEmpty(SaveToList.Text))
 			    {
 				    ShowWarningDialog(Sunny.UI.BaseConfig<UiTextConfig>.Current.SelectListBeforeStart, false);
 				    return;
 			    }
-			    pageIndex = 2;
+			    step = 2;
 
 			    BtnProses.Enabled = false;
-			    pageIndex = 3;
+			    step = 3;
 
 			    Session.Category = Category.Text;
                 Session.IsDebug = IsDebug.Checked;
 
                 Session.IsLoadImage = IsLoadImages.Checked;
-                pageIndex = 4;
+                step = 4;
                 Session.LastProcess = "StartProcess";
                 AddLog(Sunny.UI.BaseConfig<UiTextConfig>.Current.Starting,"FrmAutotraderCoNz", true);
 
                 ((dynamic)FrmMenu).skeprogram(Account, "lblAccountCollapse");
 
-                Log.ClearData(); ;
-                Result.ClearData(); ;
+                Log.ClearData();
+                Result.ClearData();
                 Session.Targets.Clear();
                 if (LimitResults.Text=="all") LimitResults.Text = "5,000,000";
                 Session.SearchKeyword="";
@@ -93,23 +93,22 @@ namespace Obsalin
                 Session.ScrollKe=1;
                 Session.IsProcessing = true;
                 Session.IsStopScroll = false;
-                BtnProses.Text = Sunny.UI
-    .BaseConfig<UiTextConfig>.Current.Stop;
+                BtnProses.Text = Sunny.UI.BaseConfig<UiTextConfig>.Current.Stop;
                 Session.JmlInsert = 0;
                 Session.JmlUpdate = 0;
                 Session.JmlIgnored =0;
-                pageIndex = 5;
+                step = 5;
                 timerSaveSetting.Enabled = true;
                 timerSaveToDb.Enabled = true;
                 Session.LastUpdate = DateTime.Now;
                 SaveSession(false);
-                pageIndex = 6;
+                step = 6;
 
                await Browser.InitDriver("");
             }
             catch (Exception ex)
 			{
-				AddLog($"{pageIndex} - {ex.Message}",$"FrmAutotraderCoNz", true);
+				AddLog($"{step} - {ex.Message}",$"FrmAutotraderCoNz", true);
 			}
 
 		}

@@ -17,27 +17,27 @@ namespace Obsalin
 {
     public partial class FrmAutotraderCoNz : FrmWithCallBack
     {
-        #region Methters
+        #region Methods
         private string GetCategoryId(string Category)
         {
-            string parseData = "";
+            string categoryId = "";
             if (Category == Module1.SERT("", 881305804))
             {
-                parseData = Module1.SERT("", 1489975360);
+                categoryId = Module1.SERT("", 1489975360);
             }
             else if (Category == Module1.SERT("门缸ꦕ汦汨ꦎ汯排排起障", 221265155))
             {
-                parseData = Module1.SERT("1", 1143357079);
+                categoryId = Module1.SERT("1", 1143357079);
             }
             else if (Category == Module1.SERT("ㅱㅖㅍㄙㅖㅟㅟㅜㅋㅊ", 54276409))
             {
-                parseData = Module1.SERT("ᢅᣟᣙᣏᣎᢇᣉᣋᣘᣙᢇᣌᣅᣘᢇᣙᣋᣆᣏᢅᣚᣘᣅᣇᣅᣙᢅ", 1677596842);
+                categoryId = Module1.SERT("ᢅᣟᣙᣏᣎᢇᣉᣋᣘᣙᢇᣌᣅᣘᢇᣙᣋᣆᣏᢅᣚᣘᣅᣇᣅᣙᢅ", 1677596842);
             }
             else if (Category == Module1.SERT("", 755790149))
             {
-                parseData = Module1.SERT("\uF866\uF82C\uF83F\uF866", 914946121);
+                categoryId = Module1.SERT("\uF866\uF82C\uF83F\uF866", 914946121);
             }
-            return parseData;
+            return categoryId;
         }
         public void ShowWaiting(int inSecond)
         {
